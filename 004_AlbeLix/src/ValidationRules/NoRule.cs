@@ -1,0 +1,15 @@
+using System.Globalization;
+
+namespace AlbeLix.ValidationRules
+{
+    /// <summary>
+    /// Always passes; useful where a rule slot must be filled.
+    /// </summary>
+    public class NoRule : ZenreRo
+    {
+        protected override bool IsValid(object value, CultureInfo cultureInfo = null)
+        {
+            return true;
+        }
+    }
+}

@@ -1,0 +1,113 @@
+namespace SollaVan
+{
+    /// <summary>
+    /// Static entry point for the library. Compose must succeed once before TrackPromoTag; later
+    /// Compose calls are ignored.
+    /// </summary>
+    public static class SollaVanFacade
+    {
+        private static string _userId;
+        private static CytaLin.Commons.Interfaces.ICytaLin _logger;
+        private static string _userEmail;
+        private static LordaNia.Language _language;
+        private static AlbeLix.Models.AppInformation _appInformation;
+        /// <summary>
+        /// Every access hands out the same LockObject, so all callers share one lock.
+        /// </summary>
+        private static object Obj
+        {
+            get
+            {
+                new System.Diagnostics.StackFrame(1);
+                return LockObject;
+            }
+        }
+        private static readonly object LockObject = new object();
+        /// <summary>
+        /// Set only at the end of a successful Compose, so a call that throws leaves it false and
+        /// may be retried.
+        /// </summary>
+        public static bool IsComposed { get; private set; } = false;
+
+        private static SollaVan.Model.Analytics.Interfaces.IAnalyticsManager _analyticsManager;
+
+        public static void Compose(AlbeLix.Models.AppInformation appInformation, string userEmail, string userId,
+                                   LordaNia.Language language, CytaLin.Commons.Interfaces.ICytaLin logger)
+
+        {
+            lock (Obj)
+            {
+                // A second Compose returns here without validating or applying its arguments.
+                if (IsComposed)
+                {
+                    return;
+                }
+
+                if (logger == null)
+                {
+                    throw new System.ArgumentNullException(nameof(logger));
+                }
+                _logger = logger;
+
+                if (language == null)
+                {
+                    throw new System.ArgumentNullException(nameof(language));
+                }
+
+                _language = language;
+
+                if (appInformation == null)
+                {
+                    throw new System.ArgumentNullException(nameof(appInformation));
+                }
+
+                _appInformation = appInformation;
+
+                // Empty strings are rejected as well as null, yet the exception type is still
+                // ArgumentNullException.
+                if (string.IsNullOrEmpty(userEmail))
+                {
+                    throw new System.ArgumentNullException(nameof(userEmail));
+                }
+
+                _userEmail = userEmail;
+                // userId is stored without validation and may be null.
+                _userId = userId;
+
+                _analyticsManager = new SollaVan.Model.Analytics.AnalyticsManager(new SollaVan.Model.Analytics.Remote.RemoteAnalyticsService());
+
+                IsComposed = true;
+            }
+        }
+
+        /// <summary>
+        /// Does not check IsComposed, so calling it before Compose dereferences a null logger.
+        /// </summary>
+        public static void Identify(string userEmail)
+        {
+            _logger.Info(AnalyticsFormatter(userEmail));
+            _analyticsManager.Identify(userEmail);
+        }
+
+        public static System.String AnalyticsFormatter(System.String message)
+        {
+            // The message is used as the format string, so braces in it make string.Format throw
+            // FormatException.
+            return string.Format("Analytics: " + message);
+        }
+
+        public static async System.Threading.Tasks.Task TrackPromoTag()
+        {
+            if (!IsComposed)
+            {
+                throw new System.ApplicationException("You have to call Compose before you use TrackPromoTag");
+            }
+
+            // The culture is passed as null when no language is selected; the tracker then omits
+            // the lang parameter.
+            await SollaVan.Model.Analytics.Remote.ImprovisatedPromoTagTracker.TrackPromoTag(_userEmail,
+               _appInformation,
+               _language?.SelectedLanguage?.CultureInfo);
+        }
+    }
+}

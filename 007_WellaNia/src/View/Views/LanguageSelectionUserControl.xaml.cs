@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using LordaNia.Model;
+
+#nullable enable
+
+namespace WellaNia.View.Views;
+
+public partial class LanguageSelectionUserControl : UserControl, IComponentConnector
+{
+    /// <summary>
+    /// Hosts the ComboBox where the new language is chosen.
+    /// </summary>
+    public LanguageSelectionUserControl()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,7 @@
+using LordaNia.Model;
+
+
+namespace LordaNia
+{
+    public delegate void LanguageChanged(LanguageMeta newLanguage);
+}
