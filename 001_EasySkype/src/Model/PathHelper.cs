@@ -1,5 +1,4 @@
 using System.IO;
-using AlbeLix.Extensions;
 using AlbeLix.Helper;
 using AbDefault;
 

@@ -1,6 +1,6 @@
-using AbLog.Commons.Interfaces;
+using CytaLin.Commons.Interfaces;
 
-using AbRegistration.Model.Models;
+using PrinoTia.Model.Models;
 
 using DrabeRex.Model.Telemetry.Enums;
 
@@ -56,7 +56,7 @@ namespace DrabeRex.Model.Helper {
             if (user == null)
                 return UserIdType.Uuid;
 
-            if (!IsUuid(user.AbUserId))
+            if (!IsUuid(user.IxnoTec))
                 return UserIdType.CustomerId;
 
             if (!string.IsNullOrWhiteSpace(user.Email))
@@ -77,7 +77,7 @@ namespace DrabeRex.Model.Helper {
         /// seconds, so "120" means now plus two minutes. Otherwise it is read as an HTTP date in
         /// GMT.
         /// </summary>
-        public static DateTime GetRetryAfterHeaderValue(IList<Parameter> headers, int defaultValue, IAbLog logger) {
+        public static DateTime GetRetryAfterHeaderValue(IList<Parameter> headers, int defaultValue, ICytaLin logger) {
             var retryAfterHeader = headers.FirstOrDefault(x => x.Name == "Retry-After");
 
             if (retryAfterHeader == null) {

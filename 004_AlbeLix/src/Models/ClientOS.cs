@@ -39,12 +39,10 @@ namespace AlbeLix.Models
         public override string ToString()
         {
             StringBuilder sb = new StringBuilder();
-            // Some labels do not match their fields: Edition prints as "Message" and Details as
-            // "StackTrace". Code that parses this text relies on those labels.
             sb.AppendLine("Family:" + Family);
-            sb.AppendLine("Message:" + Edition);
+            sb.AppendLine("Edition:" + Edition);
             sb.AppendLine("Version:" + Version);
-            sb.AppendLine("StackTrace:" + Details);
+            sb.AppendLine("Details:" + Details);
             sb.AppendLine("Architecture:" + Architecture.ToString());
             sb.AppendLine("Revision:" + Revision.ToString());
             sb.AppendLine("Platform:" + Platform);

@@ -9,7 +9,7 @@ using EltaNo.Model.Helper;
 using EltaNo.Model.Interfaces;
 using EltaNo.Model.Models;
 using EltaNo.Model.Remote.Interfaces;
-using AbLog.Commons.Interfaces;
+using CytaLin.Commons.Interfaces;
 
 namespace EltaNo.Model
 {
@@ -21,9 +21,9 @@ namespace EltaNo.Model
     {
         private readonly IRemoteUpdateService _remoteUpdateService;
 
-        private readonly IAbLog _logger;
+        private readonly ICytaLin _logger;
 
-        public EltaNoManager(IAbLog logger, IRemoteUpdateService remoteUpdateService)
+        public EltaNoManager(ICytaLin logger, IRemoteUpdateService remoteUpdateService)
         {
             EltaNoGuard.ThrowIfNull(logger, nameof(logger));
             EltaNoGuard.ThrowIfNull(remoteUpdateService, nameof(remoteUpdateService));

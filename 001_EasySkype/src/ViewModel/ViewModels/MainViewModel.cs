@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using AlbeLix.Commands;
-using AlbeLix.Exceptions;
 using AlbeLix.Helper;
 using AlbeLix.ViewModels;
 using AbDefault;

@@ -1,4 +1,4 @@
-using AbRegistration.Model.Models;
+using PrinoTia.Model.Models;
 
 using DrabeRex.Model.Telemetry.Enums;
 using DrabeRex.Model.Telemetry.Model;

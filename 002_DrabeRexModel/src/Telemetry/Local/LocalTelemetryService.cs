@@ -1,4 +1,4 @@
-using AbLog.Commons.Interfaces;
+using CytaLin.Commons.Interfaces;
 
 using DrabeRex.Model.Helper;
 using DrabeRex.Model.Telemetry.Local.Interfaces;
@@ -15,7 +15,7 @@ namespace DrabeRex.Model.Telemetry.Local {
     /// </summary>
     public class LocalTelemetryService : ILocalTelemetryService {
         private readonly ILocalTelemetryEndpoint _localTelemetryEndpoint;
-        private readonly IAbLog _logger;
+        private readonly ICytaLin _logger;
         /// <summary>
         /// Guards only this instance; other processes sharing the same store are not held off by
         /// it.
@@ -23,7 +23,7 @@ namespace DrabeRex.Model.Telemetry.Local {
         private readonly object _dataLock = new object();
         private LocalTelemetryContainer _localTelemetryContainer;
 
-        public LocalTelemetryService(ILocalTelemetryEndpoint localTelemetryEndpoint, IAbLog logger) {
+        public LocalTelemetryService(ILocalTelemetryEndpoint localTelemetryEndpoint, ICytaLin logger) {
             _localTelemetryEndpoint = localTelemetryEndpoint;
             _logger = logger;
         }

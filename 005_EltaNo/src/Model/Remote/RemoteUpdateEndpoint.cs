@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AlbeLix;
-using AbLog.Commons.Interfaces;
+using CytaLin.Commons.Interfaces;
 using EltaNo.Model.Remote.Interfaces;
 using EltaNo.Model.Remote.Models;
 using Newtonsoft.Json;
@@ -18,7 +18,7 @@ namespace EltaNo.Model.Remote
 
         public const string AbCoreXVersionHeader = "x-abs-abcore-version";
 
-        private readonly IAbLog _logger;
+        private readonly ICytaLin _logger;
 
         private readonly string _host;
 
@@ -28,7 +28,7 @@ namespace EltaNo.Model.Remote
 
         #region Constructors
 
-        public RemoteUpdateEndpoint(IAbLog logger, string host, string token)
+        public RemoteUpdateEndpoint(ICytaLin logger, string host, string token)
         {
             _logger = logger;
             _host = host;

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
 using AlbeLix.Commands;
-using AlbeLix.Utils;
 using WellaNia.ViewModel.ViewModels;
 
 #nullable enable
