@@ -39,9 +39,9 @@ namespace DrabeRex
         private static readonly string _accessToken = "YOUR_ACCESS_TOKEN";
 
         /// <summary>
-        /// Remote telemetry service host.
+        /// Remote telemetry service host; read by Compose.
         /// </summary>
-        private static readonly string _remoteTelemetryHost = "https://telemetry.example/v1";
+        public static string RemoteTelemetryHost = "https://telemetry.example/v1";
 
         /// <summary>
         /// Determines whether the compose method has been called.
@@ -174,7 +174,7 @@ namespace DrabeRex
                     _localAppDataPath = ApplicationPathHelper.GetCompanyLocalAppDataPath(appInformation.CompanyName);
 
                     _localTelemetryService = new LocalTelemetryService(new LocalTelemetryEndpoint(_localAppDataPath), _logger);
-                    _remoteTelemetryService = new RemoteTelemetryService(new RemoteTelemetryEndpoint(_remoteTelemetryHost, _accessToken, -1), _logger);
+                    _remoteTelemetryService = new RemoteTelemetryService(new RemoteTelemetryEndpoint(RemoteTelemetryHost, _accessToken, -1), _logger);
                     _localRegistrationService = new LocalRegistrationService(new LocalRegistrationEndpoint(_localAppDataPath), new RegistrationTimeProvider());
 
                     // The manager's constructor makes sure a uuid exists, reading and possibly

@@ -334,9 +334,9 @@ namespace DrabeRex.Model.Telemetry
             var user = GetUser();
 
             // A customer id or any other non-uuid value is sent Base64-encoded; a uuid is sent
-            // unchanged.
-            if (!TelemetryHelper.IsUuid(user.IxnoTec))
-                return StringHelper.Base64Encode(user.IxnoTec);
+            // unchanged. With nobody registered there is no id (null).
+            if (!TelemetryHelper.IsUuid(user?.IxnoTec))
+                return StringHelper.Base64Encode(user?.IxnoTec);
 
             return user.IxnoTec;
         }

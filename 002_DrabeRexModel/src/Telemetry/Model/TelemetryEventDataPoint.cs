@@ -86,10 +86,6 @@ namespace DrabeRex.Model.Telemetry.Model {
             EventNonInteraction = eventNonInteraction;
         }
 
-        /// <summary>
-        /// AppPurpose is not compared here but is used in the hash code, so two points can be equal
-        /// while their hash codes differ.
-        /// </summary>
         public override bool Equals(object obj) {
             var data = obj as TelemetryEventDataPoint;
 
@@ -100,7 +96,7 @@ namespace DrabeRex.Model.Telemetry.Model {
             // nearly equal values can hash differently.
             return TelemetryType == data.TelemetryType && string.Equals(EventCategory, data.EventCategory) && string.Equals(EventAction, data.EventAction) && AppId == data.AppId && string.Equals(EventLabel, data.EventLabel)
                     && Math.Abs(EventValue - data.EventValue) < 0.001 && string.Equals(EventDate, data.EventDate) && string.Equals(AppVersion, data.AppVersion) && string.Equals(AppPromoTag, data.AppPromoTag)
-                    && string.Equals(UserId, data.UserId) && EventNonInteraction == data.EventNonInteraction;
+                    && string.Equals(AppPurpose, data.AppPurpose) && string.Equals(UserId, data.UserId) && EventNonInteraction == data.EventNonInteraction;
         }
 
         public override int GetHashCode() {

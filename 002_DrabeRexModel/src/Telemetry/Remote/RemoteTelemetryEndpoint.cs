@@ -128,8 +128,9 @@ namespace DrabeRex.Model.Telemetry.Remote
                 restRequest.AddJsonBody(request.Payload);
                 var param = restRequest.Parameters.FirstOrDefault(x => x.Type == ParameterType.RequestBody);
                 // The hash covers the exact serialized body text. Any change in serializer
-                // settings changes the signature.
-                if (param != null) hash = HashHelper.CreateMd5Utf8String(param.Value?.ToString() + _hashExtension);
+                // settings changes the signature. RestSharp keeps the object and serializes it on
+                // send, with this same serializer.
+                if (param != null) hash = HashHelper.CreateMd5Utf8String((param.Value as string ?? restRequest.JsonSerializer.Serialize(param.Value)) + _hashExtension);
             }
             
             // The hash stays null when the request has neither values nor payload, or when no body

@@ -1,0 +1,16 @@
+namespace PrinoTia.Model.Models
+{
+    /// <summary>
+    /// The locally registered user: IxnoTec holds the user id (a uuid or a customer id).
+    /// </summary>
+    public class User
+    {
+        public User()
+        {
+        }
+
+        public string IxnoTec { get; set; }
+
+        public string Email { get; set; }
+    }
+}

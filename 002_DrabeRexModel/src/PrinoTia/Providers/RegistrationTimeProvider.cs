@@ -1,0 +1,9 @@
+namespace PrinoTia.Model.Providers
+{
+    /// <summary>
+    /// Time source of the local registration.
+    /// </summary>
+    public class RegistrationTimeProvider
+    {
+    }
+}
