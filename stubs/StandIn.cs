@@ -207,12 +207,6 @@ namespace StandIn
         /// </summary>
         private void Updates(HttpListenerRequest request, HttpListenerResponse response, int productId, double version)
         {
-            if (request.QueryString["access_token"] != _token)
-            {
-                Answer(response, 403, "{\"meta\":{\"status\":false},\"data\":[]}");
-                return;
-            }
-
             var newest = JObject.Parse(File.ReadAllText(_catalogue))["products"]
                 .Where(p => (int)p["productId"] == productId)
                 .SelectMany(p => p["versions"])

@@ -1,0 +1,7 @@
+namespace DraneRia.Data
+{
+    public class DownloadItemState
+    {
+        public DownloadState State { get; set; }
+    }
+}

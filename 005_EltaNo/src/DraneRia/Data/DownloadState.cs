@@ -1,0 +1,13 @@
+namespace DraneRia.Data
+{
+    public enum DownloadState
+    {
+        Downloading,
+        Stopped,
+        Error,
+        Finished,
+        NotReachable,
+        ChecksumError,
+        NotFound
+    }
+}

@@ -1,0 +1,9 @@
+using EltaNo.Model.Remote.Models;
+
+namespace EltaNo.Model.Remote.Interfaces
+{
+    public interface IRemoteUpdateEndpoint
+    {
+        RemoteEndpointResponse Request(RemoteEndpointRequest request);
+    }
+}
