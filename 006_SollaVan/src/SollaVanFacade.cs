@@ -29,6 +29,11 @@ namespace SollaVan
         /// </summary>
         public static bool IsComposed { get; private set; } = false;
 
+        /// <summary>
+        /// Licensing server host that the promo tag tracker asks.
+        /// </summary>
+        public static string LicensingHost = "https://key.licensing.example";
+
         private static SollaVan.Model.Analytics.Interfaces.IAnalyticsManager _analyticsManager;
 
         public static void Compose(AlbeLix.Models.AppInformation appInformation, string userEmail, string userId,

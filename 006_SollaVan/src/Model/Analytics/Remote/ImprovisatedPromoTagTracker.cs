@@ -16,7 +16,7 @@ namespace SollaVan.Model.Analytics.Remote
         /// <summary>
         /// Only the isEnabled method is called on this endpoint.
         /// </summary>
-        private const string Api = "https://key.licensing.example/index.php";
+        private static string Api => SollaVanFacade.LicensingHost + "/index.php";
         private const string ParameterEmail = "email";
         private const string ParameterPromoTag = "affiliate";
         private const string ParameterAppName = "appName";

@@ -1,0 +1,6 @@
+namespace SollaVan.Model.Analytics.Remote.Interfaces
+{
+    public interface IRemoteAnalyticsEndpoint
+    {
+    }
+}
