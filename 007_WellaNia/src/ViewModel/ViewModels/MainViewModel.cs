@@ -13,7 +13,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Xaml;
-using PritaNix.Controls.Dialogs.BeldaTor.Enums;
+using PritaNix.Controls.Dialogs.AbMessageBox.Enums;
 using LordaNia;
 using LordaNia.Helper;
 using LordaNia.IO;
@@ -22,13 +22,13 @@ using WellaNia.Helper;
 using WellaNia.Legacy;
 using WellaNia.Model;
 using AlbeLix.Commands;
-using PritaNix.Controls.Dialogs.BeldaTor;
+using PritaNix.Controls.Dialogs.AbMessageBox;
 
 namespace WellaNia.ViewModel.ViewModels
 {
     using System.Windows.Forms;
 
-    using MessageBox = PritaNix.Controls.Dialogs.BeldaTor.BeldaTor;
+    using MessageBox = PritaNix.Controls.Dialogs.AbMessageBox.AbMessageBox;
     using MessageBoxButton = System.Windows.MessageBoxButton;
     using MessageBoxResult = System.Windows.MessageBoxResult;
 
@@ -926,11 +926,11 @@ namespace WellaNia.ViewModel.ViewModels
                         catch
                         {
                             filesToStore.Clear();
-                            MessageBox.ShowDialog(System.Windows.Application.Current.FindResource("WellaNia.ErrorWhileSaving") as string, null, MessageBoxButton.OK, BeldaTorImage.Error);
+                            MessageBox.ShowDialog(System.Windows.Application.Current.FindResource("WellaNia.ErrorWhileSaving") as string, null, MessageBoxButton.OK, AbMessageBoxImage.Error);
                         }
 
                         if (filesToStore.Count > 0 && MessageBox.ShowDialog(System.Windows.Application.Current.FindResource("WellaNia.SaveToDesktop") as string,
-                            "Info", MessageBoxButton.YesNo, BeldaTorImage.Question) == MessageBoxResult.Yes)
+                            "Info", MessageBoxButton.YesNo, AbMessageBoxImage.Question) == MessageBoxResult.Yes)
                         {
                             Save(filesToStore);
                         }
@@ -958,7 +958,7 @@ namespace WellaNia.ViewModel.ViewModels
                 if (HasExistingTranslationsInZip(filesToStore, destinationPath))
                 {
                     if (MessageBox.ShowDialog(System.Windows.Application.Current.FindResource("WellaNia.TranslationExists") as string,
-                            "Info", MessageBoxButton.YesNo, BeldaTorImage.Question) == MessageBoxResult.Yes)
+                            "Info", MessageBoxButton.YesNo, AbMessageBoxImage.Question) == MessageBoxResult.Yes)
                     {
                         UpdateArchive(filesToStore, destinationPath);
                     }
