@@ -5,41 +5,28 @@ using System.Threading;
 using System.Threading.Tasks;
 using AlbeLix.Extensions.System.Threading.Tasks;
 using AlbeLix.Models;
+using EasySkype.Model;
 using Xunit;
 
 namespace Tests
 {
     public class AlbeLixTests
     {
-        private class MySettings : BaseSettings
-        {
-            public MySettings()
-            {
-            }
-
-            public MySettings(string path) : base(path)
-            {
-            }
-
-            public string Extra { get; set; }
-
-            public string Path => SettingsPath;
-        }
-
         [Fact]
-        public void SettingsSaveThenLoadKeepSubclassValuesAndPath()
+        public void SettingsSaveThenLoadKeepTheSubclassValuesAndThePath()
         {
-            var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".json");
-            new MySettings(path) { Extra = "x", Language = "de-DE", MainWindowWidth = 640 }.Save();
+            var path = Path.Combine(TestEnvironment.NewFolder(), "Settings.json");
+            new AppSettings(path) { LastAdvertisement = 2, AdvertisementToShow = 1, Language = "de-DE" }.Save();
 
-            var loaded = BaseSettings.Load<MySettings>(path);
+            var loaded = AppSettings.Load(path);
 
-            Assert.Equal("x", loaded.Extra);
+            Assert.Equal(2, loaded.LastAdvertisement);
+            Assert.Equal(1, loaded.AdvertisementToShow);
             Assert.Equal("de-DE", loaded.Language);
-            Assert.Equal(640, loaded.MainWindowWidth);
-            Assert.Equal(path, loaded.Path);
-            Assert.Null(BaseSettings.Load<MySettings>(path + ".missing"));
-            File.Delete(path);
+            loaded.AdvertisementToShow = 2;
+            loaded.Save();
+            Assert.Equal(2, AppSettings.Load(path).AdvertisementToShow);
+            Assert.Null(AppSettings.Load(path + ".missing"));
         }
 
         [Fact]

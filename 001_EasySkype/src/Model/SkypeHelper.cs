@@ -11,12 +11,12 @@ namespace EasySkype.Model
         /// </summary>
         public static void PerformTestCall()
         {
-            Process.Start("skype:echo123?call");
+            InternetHelper.OpenUrl("skype:echo123?call");
         }
 
         public static void PerformCall(string skypeUsername)
         {
-            Process.Start("skype:" + skypeUsername + "?call");
+            InternetHelper.OpenUrl("skype:" + skypeUsername + "?call");
         }
     }
 }

@@ -83,7 +83,7 @@ namespace EasySkype.ViewModel.ViewModels
                 if (!App.Settings.LastAdvertisement.HasValue)
                 {
                     Random random = new Random();
-                    App.Settings.LastAdvertisement = random.Next(1, 2);
+                    App.Settings.LastAdvertisement = random.Next(1, 3);
                 }
 
                 if (App.Settings.LastAdvertisement == 2)

@@ -1,0 +1,15 @@
+using System.Windows;
+
+namespace EasySkype.View.Windows
+{
+    /// <summary>
+    /// Opened by a click on its banner.
+    /// </summary>
+    public partial class YsdAdvertisementWindow : Window
+    {
+        public YsdAdvertisementWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
