@@ -1,6 +1,6 @@
 // Stand-in for the servers the libraries talk to, which cannot be had here: the telemetry server
-// (DrabeRex), the update server (EltaNo) and the licensing server (SollaVan). It listens on
-// 127.0.0.1 only.
+// (DrabeRex), the update server (EltaNo), and the licensing and analytics servers (SollaVan). It
+// listens on 127.0.0.1 only.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -33,6 +33,11 @@ namespace StandIn
         /// The query of every licensing request.
         /// </summary>
         public ConcurrentQueue<Dictionary<string, string>> LicensingQueries { get; } = new ConcurrentQueue<Dictionary<string, string>>();
+
+        /// <summary>
+        /// The query of every accepted analytics identify request.
+        /// </summary>
+        public ConcurrentQueue<Dictionary<string, string>> IdentifyQueries { get; } = new ConcurrentQueue<Dictionary<string, string>>();
 
         public string Host { get; }
 
@@ -127,6 +132,17 @@ namespace StandIn
                 LicensingQueries.Enqueue(request.QueryString.AllKeys.ToDictionary(k => k, k => request.QueryString[k]));
                 // A licence server stand-in always refuses.
                 Answer(response, 200, "False");
+            }
+            else if (path.EndsWith("/identify"))
+            {
+                if (string.IsNullOrWhiteSpace(request.QueryString["email"]))
+                {
+                    Answer(response, 400, "email missing");
+                    return;
+                }
+
+                IdentifyQueries.Enqueue(request.QueryString.AllKeys.ToDictionary(k => k, k => request.QueryString[k]));
+                Answer(response, 200, string.Empty);
             }
             else
             {

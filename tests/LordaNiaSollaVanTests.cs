@@ -10,6 +10,7 @@ using AlbeLix.Models;
 using LordaNia.IO;
 using LordaNia.Model;
 using SollaVan;
+using SollaVan.Model.Analytics;
 using SollaVan.Model.Analytics.Remote;
 using Xunit;
 
@@ -102,6 +103,17 @@ namespace Tests
             await Assert.ThrowsAsync<ArgumentException>(() => ImprovisatedPromoTagTracker.TrackPromoTag("ann@example.org", noId, null));
 
             Assert.DoesNotContain(TestEnvironment.StandIn.LicensingQueries, q => q["appName"] == "Tracked");
+        }
+
+        [Fact]
+        public void IdentifyTellsTheAnalyticsServerTheEmail()
+        {
+            SollaVanFacade.AnalyticsHost = TestEnvironment.StandIn.Host;
+
+            new AnalyticsManager(new RemoteAnalyticsService()).Identify("a{b}@example.org");
+
+            Assert.Contains(TestEnvironment.StandIn.IdentifyQueries, q => q["email"] == "a{b}@example.org");
+            Assert.Equal("Analytics: a{b}@example.org", SollaVanFacade.AnalyticsFormatter("a{b}@example.org"));
         }
     }
 }

@@ -34,6 +34,11 @@ namespace SollaVan
         /// </summary>
         public static string LicensingHost = "https://key.licensing.example";
 
+        /// <summary>
+        /// Analytics server host that Identify tells who the user is.
+        /// </summary>
+        public static string AnalyticsHost = "https://api.analytics.example";
+
         private static SollaVan.Model.Analytics.Interfaces.IAnalyticsManager _analyticsManager;
 
         public static void Compose(AlbeLix.Models.AppInformation appInformation, string userEmail, string userId,
@@ -96,9 +101,7 @@ namespace SollaVan
 
         public static System.String AnalyticsFormatter(System.String message)
         {
-            // The message is used as the format string, so braces in it make string.Format throw
-            // FormatException.
-            return string.Format("Analytics: " + message);
+            return string.Format("Analytics: {0}", message);
         }
 
         public static async System.Threading.Tasks.Task TrackPromoTag()

@@ -17,7 +17,7 @@ namespace AlbeLix.Helper
             var queryString = string.Join("&", query.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value ?? string.Empty)));
             using (var client = new HttpClient { Timeout = TimeSpan.FromMilliseconds(timeoutMs) })
             {
-                var response = await client.GetAsync(queryString.Length > 0 ? url + (url.Contains("?") ? "&" : "?") + queryString : url);
+                var response = await client.GetAsync(url + "?" + queryString);
                 response.EnsureSuccessStatusCode();
                 return await response.Content.ReadAsStringAsync();
             }

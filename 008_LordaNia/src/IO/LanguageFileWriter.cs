@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Text;
 using System.Xml;
 using LordaNia.Model;
@@ -23,12 +22,6 @@ namespace LordaNia.IO
         /// </summary>
         public static string Save(LanguageMeta meta, Dictionary<string, string> values)
         {
-            var directory = Path.GetDirectoryName(meta.FilePath);
-            if (!string.IsNullOrEmpty(directory))
-            {
-                Directory.CreateDirectory(directory);
-            }
-
             var settings = new XmlWriterSettings { Indent = true, Encoding = new UTF8Encoding(false) };
             using (var writer = XmlWriter.Create(meta.FilePath, settings))
             {

@@ -3,13 +3,15 @@ using SollaVan.Model.Analytics.Remote.Interfaces;
 namespace SollaVan.Model.Analytics.Remote
 {
     /// <summary>
-    /// Identify accepts the email and performs no action.
+    /// Hands identification to the remote analytics endpoint.
     /// </summary>
     public class RemoteAnalyticsService : IRemoteAnalyticsService
     {
+        private readonly IRemoteAnalyticsEndpoint _remoteAnalyticsEndpoint = new RemoteAnalyticsEndpoint();
 
         public void Identify(string userEmail)
         {
+            _remoteAnalyticsEndpoint.Identify(userEmail);
         }
     }
 }

@@ -38,18 +38,12 @@ namespace PritaNix.Controls.Dialogs.AbMessageBox
         }
 
         /// <summary>
-        /// Completes with the clicked button. Without a panel in the main window, text content is
-        /// asked in a modal box instead.
+        /// Completes with the clicked button of the main window's panel.
         /// </summary>
         private static Task<MessageBoxResult> ShowInternalAsync(object content, string caption, MessageBoxButton button, AbMessageBoxImage? image)
         {
             var mainWindow = Application.Current?.MainWindow;
-            var panel = AbMessageBoxPanel.Instances.FirstOrDefault(p => Window.GetWindow(p) == mainWindow);
-            if (panel == null)
-            {
-                return Task.FromResult(MessageBox.Show(content?.ToString(), caption ?? string.Empty, button, image.HasValue ? ToMessageBoxImage(image.Value) : MessageBoxImage.None));
-            }
-
+            var panel = AbMessageBoxPanel.Instances.First(p => Window.GetWindow(p) == mainWindow);
             return panel.Show(content, caption, button, image);
         }
 

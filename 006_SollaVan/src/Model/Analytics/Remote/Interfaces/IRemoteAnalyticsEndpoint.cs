@@ -2,5 +2,6 @@ namespace SollaVan.Model.Analytics.Remote.Interfaces
 {
     public interface IRemoteAnalyticsEndpoint
     {
+        void Identify(string userEmail);
     }
 }
