@@ -2,16 +2,17 @@ using System;
 using System.Collections.Generic;
 using LordaNia.Model;
 
-namespace WellaNia.Helper
+#nullable enable
+
+namespace WellaNia.Helper;
+
+/// <summary>
+/// Orders languages by their shown name; a missing language comes first.
+/// </summary>
+public class LanguageMetaComparer : IComparer<LanguageMeta>
 {
-    /// <summary>
-    /// Orders languages by their shown name; a missing language comes first.
-    /// </summary>
-    public class LanguageMetaComparer : IComparer<LanguageMeta>
+    public int Compare(LanguageMeta? x, LanguageMeta? y)
     {
-        public int Compare(LanguageMeta x, LanguageMeta y)
-        {
-            return string.Compare(x?.ToString(), y?.ToString(), StringComparison.CurrentCultureIgnoreCase);
-        }
+        return string.Compare(x?.ToString(), y?.ToString(), StringComparison.CurrentCultureIgnoreCase);
     }
 }

@@ -1,16 +1,17 @@
 using System.Windows;
 using LordaNia.Model;
 
-namespace WellaNia.Model
+#nullable enable
+
+namespace WellaNia.Model;
+
+/// <summary>
+/// The "new language" entry of the target languages; choosing it opens the language dialog.
+/// </summary>
+public class NewLanguageMeta : LanguageMeta
 {
-    /// <summary>
-    /// The "new language" entry of the target languages; choosing it opens the language dialog.
-    /// </summary>
-    public class NewLanguageMeta : LanguageMeta
+    public override string ToString()
     {
-        public override string ToString()
-        {
-            return Application.Current?.TryFindResource("WellaNia.NewLanguage") as string ?? base.ToString();
-        }
+        return Application.Current?.TryFindResource("WellaNia.NewLanguage") as string ?? base.ToString();
     }
 }

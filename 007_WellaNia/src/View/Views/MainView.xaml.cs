@@ -40,7 +40,7 @@ public partial class MainView : UserControl, IComponentConnector, IStyleConnecto
     {
         if (DataContext is MainViewModel dataContext)
             dataContext.Rows?.Add(new LanguageRow(dataContext.AppName + "." + dataContext.Rows.Count, string.Empty,
-                                                  string.Empty));
+                                                  string.Empty) { Project = dataContext.AppName });
     }
 
     /// <summary>

@@ -46,7 +46,7 @@ public partial class MainWindow : Window, IComponentConnector
     {
         if (DataContext is MainViewModel dataContext)
             dataContext.Rows?.Add(new LanguageRow(dataContext.AppName + "." + dataContext.Rows.Count,
-                string.Empty, string.Empty));
+                string.Empty, string.Empty) { Project = dataContext.AppName });
     }
 
     public MainWindow()

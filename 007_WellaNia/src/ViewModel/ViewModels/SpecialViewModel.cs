@@ -1,9 +1,10 @@
-namespace WellaNia.ViewModel.ViewModels
+#nullable enable
+
+namespace WellaNia.ViewModel.ViewModels;
+
+/// <summary>
+/// View model of the developer mode's special page.
+/// </summary>
+public class SpecialViewModel
 {
-    /// <summary>
-    /// View model of the developer mode's special page.
-    /// </summary>
-    public class SpecialViewModel
-    {
-    }
 }
