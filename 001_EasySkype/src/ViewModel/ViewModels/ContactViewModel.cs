@@ -22,21 +22,21 @@ namespace EasySkype.ViewModel.ViewModels
 
         public string SkypeName
         {
-            get => Contact.SkypeName;
+            get { return Contact.SkypeName; }
             set
             {
                 Contact.SkypeName = value;
-                InvokePropertyChanged();
+                InvokePropertyChanged(nameof(SkypeName));
             }
         }
 
         public string DisplayName
         {
-            get => Contact.DisplayName;
+            get { return Contact.DisplayName; }
             set
             {
                 Contact.DisplayName = value;
-                InvokePropertyChanged();
+                InvokePropertyChanged(nameof(DisplayName));
             }
         }
 
