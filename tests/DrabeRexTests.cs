@@ -10,9 +10,11 @@ using DrabeRex.Model.Helper;
 using DrabeRex.Model.Telemetry;
 using DrabeRex.Model.Telemetry.Enums;
 using DrabeRex.Model.Telemetry.Local;
+using DrabeRex.Model.Telemetry.Local.Models;
 using DrabeRex.Model.Telemetry.Model;
 using DrabeRex.Model.Telemetry.Remote;
 using DrabeRex.Model.Telemetry.Remote.Enums;
+using DrabeRex.Model.Telemetry.Remote.Models;
 using PrinoTia.Model.Models;
 using PrinoTia.Model.Providers;
 using PrinoTia.Model.Registration.Local;
@@ -28,9 +30,11 @@ namespace Tests
     {
         private const string Company = "TelemetryCompany";
         private static readonly RecordingLog Log = new RecordingLog();
+        private static readonly TelemetrySendStatus SentBeforeCompose;
 
         static DrabeRexTests()
         {
+            SentBeforeCompose = DrabeRexFacade.SendEventTelemetry("early", "click");
             DrabeRexFacade.RemoteTelemetryHost = TestEnvironment.StandIn.Host;
             DrabeRexFacade.Compose(new AppInformation { AppId = 7, AppName = "Telemetry", CompanyName = Company, Version = 1 },
                 CultureInfo.InvariantCulture, 100, Log);
@@ -43,6 +47,7 @@ namespace Tests
         [Fact]
         public void SendEventReachesTheServerAndABlankCategoryIsRefusedLocally()
         {
+            Assert.Equal(TelemetrySendStatus.LocalException, SentBeforeCompose);
             Assert.True(DrabeRexFacade.IsComposed);
             Assert.Equal(TelemetrySendStatus.Ok, DrabeRexFacade.SendEventTelemetry("send-once", "click", "banner"));
             var sent = TestEnvironment.StandIn.Telemetry.Single(t => (string)t["event_category"] == "send-once");
@@ -55,13 +60,29 @@ namespace Tests
         }
 
         [Fact]
-        public void AWrongTokenIsInvalidAccess()
+        public void AWrongTokenIsInvalidAccessAndAnAnswerThatIsNoJsonKeepsItsStatus()
         {
             var service = new RemoteTelemetryService(new RemoteTelemetryEndpoint(TestEnvironment.StandIn.Host, "wrong-token"), Log);
             var point = new TelemetryEventDataPoint(TelemetryType.Event, "wrong-token", "click", 7);
 
             Assert.Equal(TelemetrySendStatus.InvalidAccess, service.SendSingleTelemetry(point, Guid.NewGuid().ToString()).TelemetrySendStatus);
             Assert.Equal(0, Received("wrong-token"));
+
+            var notFound = new RemoteTelemetryEndpoint(TestEnvironment.StandIn.Host, TestEnvironment.Token)
+                .Request(new RemoteEndpointRequest("files/none", new Dictionary<string, string> { { "a", "1" } }), RemoteRequestType.Post);
+            Assert.Equal(404, notFound.ResponseCode);
+        }
+
+        [Fact]
+        public void TheUploadMutexIsTakenOnceAndReleasedOnce()
+        {
+            Assert.True(UploadMutex.Register());
+            Assert.False(UploadMutex.Register());
+            UploadMutex.Unregister();
+            UploadMutex.Unregister();
+
+            Assert.True(UploadMutex.Register());
+            UploadMutex.Unregister();
         }
 
         [Fact]
@@ -147,13 +168,20 @@ namespace Tests
         }
 
         [Fact]
-        public void EventPointsDifferingInPurposeAreNotEqual()
+        public void EqualPointsAndRequestsHashAlike()
         {
             var release = new TelemetryEventDataPoint(TelemetryType.Event, "c", "a", 7, appPurpose: "Release");
             var beta = new TelemetryEventDataPoint(TelemetryType.Event, "c", "a", 7, appPurpose: "Beta");
 
             Assert.NotEqual(release, beta);
             Assert.Equal(release, new TelemetryEventDataPoint(TelemetryType.Event, "c", "a", 7, appPurpose: "Release"));
+
+            // Values within 0.001 are equal, so they must share a hash code.
+            var points = new HashSet<TelemetryEventDataPoint> { new TelemetryEventDataPoint(TelemetryType.Event, "c", "a", 7, eventValue: 1.0) };
+            Assert.Contains(new TelemetryEventDataPoint(TelemetryType.Event, "c", "a", 7, eventValue: 1.0004), points);
+
+            var requests = new HashSet<LocalEndpointRequest> { new LocalEndpointRequest("r", new Dictionary<string, string> { { "a", "1" }, { "b", "2" } }, "t1") };
+            Assert.Contains(new LocalEndpointRequest("r", new Dictionary<string, string> { { "b", "2" }, { "a", "1" } }, "t2"), requests);
         }
     }
 }

@@ -205,7 +205,7 @@ namespace DrabeRex
             }
             catch (Exception ex)
             {
-                logger.Error(ex);
+                logger?.Error(ex);
             }
         }
 
@@ -288,12 +288,12 @@ namespace DrabeRex
             bool eventNonInteraction = false)
         {
             // CheckComposed throws only when _debugMode is set; otherwise it logs and execution
-            // continues here.
+            // continues here, and without AppInformation the send below fails as LocalException.
             CheckComposed();
 
             // In debug mode nothing is sent and Ok is reported, so the SendOrAdd methods also skip
             // local storage.
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return TelemetrySendStatus.Ok;
 
             try
@@ -328,7 +328,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return TelemetrySendStatus.Ok;
 
             // This overload covers the common case without label, value or date. The full overload
@@ -356,7 +356,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return TelemetrySendStatus.Ok;
 
             try
@@ -386,7 +386,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return TelemetrySendStatus.Ok;
 
             return SendEventTelemetry(eventCategory, eventAction, null, 0.0, null, eventNonInteraction);
@@ -411,7 +411,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return;
 
             try
@@ -440,7 +440,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return;
 
             AddLocalEventTelemetry(eventCategory, eventAction, null, 0.0, null, eventNonInteraction);
@@ -454,7 +454,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return TelemetrySendStatus.Ok;
 
             try
@@ -476,7 +476,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return TelemetrySendStatus.Ok;
 
             try
@@ -511,7 +511,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return;
 
             try
@@ -559,7 +559,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return;
 
             try
@@ -593,7 +593,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return;
 
             try
@@ -616,7 +616,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return;
 
             try
@@ -636,7 +636,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return;
 
             try
@@ -659,7 +659,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode)
+            if (_appInformation?.DebugMode == true)
                 return -1;
 
             try

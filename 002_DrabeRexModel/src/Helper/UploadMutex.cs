@@ -22,8 +22,8 @@ namespace DrabeRex.Model.Helper {
             var isOwner = false;
 
             try {
-                _mutex = Mutex.OpenExisting(_localUploadMutex);
-                _mutex.Dispose();
+                // A handle of its own, so a mutex this process holds stays in _mutex.
+                Mutex.OpenExisting(_localUploadMutex).Dispose();
             } catch (Exception) {
                 _mutex = new Mutex(false, _localUploadMutex);
                 // Blocks until the mutex is acquired; it is held until Unregister is called.
@@ -39,6 +39,7 @@ namespace DrabeRex.Model.Helper {
                 _mutex.ReleaseMutex();
                 _mutex.Dispose();
                 _mutex = null;
+                _acquired = false;
             }
         }
     }

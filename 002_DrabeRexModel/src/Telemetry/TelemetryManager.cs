@@ -392,12 +392,13 @@ namespace DrabeRex.Model.Telemetry
         }
 
         /// <summary>
-        /// Copies the uuid held by local telemetry into the registered user's IxnoTec.
+        /// Copies the uuid held by local telemetry into the registered user's IxnoTec; with nobody
+        /// registered a new user record is made, as SetUserId does.
         /// </summary>
         public void RestoreUuid()
         {
             var uuid = _localTelemetryService.GetUuid();
-            var user = GetUser();
+            var user = GetUser() ?? new PrinoTia.Model.Models.User();
             user.IxnoTec = uuid;
 
             _localRegistrationService.SetLocalUser(user);

@@ -92,8 +92,7 @@ namespace DrabeRex.Model.Telemetry.Model {
             if (data == null)
                 return false;
 
-            // Values count as equal within 0.001, while the hash code uses the exact double, so
-            // nearly equal values can hash differently.
+            // Values count as equal within 0.001, so the hash code leaves the value out.
             return TelemetryType == data.TelemetryType && string.Equals(EventCategory, data.EventCategory) && string.Equals(EventAction, data.EventAction) && AppId == data.AppId && string.Equals(EventLabel, data.EventLabel)
                     && Math.Abs(EventValue - data.EventValue) < 0.001 && string.Equals(EventDate, data.EventDate) && string.Equals(AppVersion, data.AppVersion) && string.Equals(AppPromoTag, data.AppPromoTag)
                     && string.Equals(AppPurpose, data.AppPurpose) && string.Equals(UserId, data.UserId) && EventNonInteraction == data.EventNonInteraction;
@@ -106,7 +105,6 @@ namespace DrabeRex.Model.Telemetry.Model {
                 hashCode = (hashCode * 397) ^ (EventAction != null ? EventAction.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ AppId;
                 hashCode = (hashCode * 397) ^ (EventLabel != null ? EventLabel.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ EventValue.GetHashCode();
                 hashCode = (hashCode * 397) ^ (EventDate != null ? EventDate.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (AppVersion != null ? AppVersion.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (AppPromoTag != null ? AppPromoTag.GetHashCode() : 0);

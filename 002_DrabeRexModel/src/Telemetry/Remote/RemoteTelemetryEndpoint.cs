@@ -62,18 +62,26 @@ namespace DrabeRex.Model.Telemetry.Remote
             var data = string.Empty;
 
             // An empty body, such as after a transport failure, leaves meta and data as empty
-            // strings. JObject.Parse throws if the body is not a JSON object.
+            // strings; so does a body that is not a JSON object, such as a proxy's error page, so
+            // the status code still reaches the caller.
             if (!string.IsNullOrWhiteSpace(restResponse.Content))
             {
-                dynamic jsonResult = JObject.Parse(restResponse.Content);
-                // A missing meta or data key serializes to "null", which is kept as is.
-                meta = JsonConvert.SerializeObject(jsonResult.meta);
-                data = JsonConvert.SerializeObject(jsonResult.data);
+                try
+                {
+                    dynamic jsonResult = JObject.Parse(restResponse.Content);
+                    // A missing meta or data key serializes to "null", which is kept as is.
+                    meta = JsonConvert.SerializeObject(jsonResult.meta);
+                    data = JsonConvert.SerializeObject(jsonResult.data);
 
-                // Empty arrays count as "no content", so callers only need to test for an empty
-                // string.
-                if (string.Equals("{[]}", meta) || string.Equals("[]", meta)) meta = string.Empty;
-                if (string.Equals("{[]}", data) || string.Equals("[]", data)) data = string.Empty;
+                    // Empty arrays count as "no content", so callers only need to test for an
+                    // empty string.
+                    if (string.Equals("{[]}", meta) || string.Equals("[]", meta)) meta = string.Empty;
+                    if (string.Equals("{[]}", data) || string.Equals("[]", data)) data = string.Empty;
+                }
+                catch (JsonReaderException)
+                {
+                    // Not a JSON object: meta and data stay empty.
+                }
             }
             
             return new RemoteEndpointResponse(Convert.ToInt32(restResponse.StatusCode), meta, data, restResponse.Headers);

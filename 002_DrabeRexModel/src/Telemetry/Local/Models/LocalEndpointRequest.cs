@@ -49,13 +49,10 @@ namespace DrabeRex.Model.Telemetry.Local.Models {
             if (!string.IsNullOrWhiteSpace(Route))
                 hash = (hash * 7) + Route.GetHashCode();
 
-            if (!string.IsNullOrWhiteSpace(AccessToken))
-                hash = (hash * 7) + AccessToken.GetHashCode();
-
-            // Dictionary.GetHashCode is based on the instance, so two equal requests with
-            // different Values dictionaries usually hash differently.
+            // Like Equals, the hash leaves the token out and reads the values, not the dictionary
+            // instance, in an order-independent way.
             if (Values != null)
-                hash = (hash * 7) + Values.GetHashCode();
+                hash = (hash * 7) + Values.Values.Aggregate(0, (h, v) => h ^ (v?.GetHashCode() ?? 0));
 
             return hash;
         }
