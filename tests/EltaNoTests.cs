@@ -9,6 +9,8 @@ using EltaNo.Model;
 using EltaNo.Model.Enums;
 using EltaNo.Model.Models;
 using EltaNo.Model.Remote;
+using EltaNo.Model.Remote.Interfaces;
+using EltaNo.Model.Remote.Models;
 using Xunit;
 
 namespace Tests
@@ -72,9 +74,44 @@ namespace Tests
         }
 
         [Fact]
-        public async Task AMissingFileIsNotFound()
+        public async Task AMissingFileIsNotFoundAndNoUpdateOrAnAnswerThatIsNoJsonIsAnError()
         {
             Assert.Equal(UpdateDownloadState.NotFound, (await Retrieve(4, TestEnvironment.NewFolder())).UpdateDownloadState);
+            Assert.Equal(UpdateDownloadState.Error, (await Retrieve(99, TestEnvironment.NewFolder())).UpdateDownloadState);
+
+            var notFound = new RemoteUpdateEndpoint(new RecordingLog(), TestEnvironment.StandIn.Host, EltaNoFacade.UpdateToken).Request(new RemoteEndpointRequest("files/none", null));
+            Assert.Equal(404, notFound.ResponseCode);
+        }
+
+        /// <summary>
+        /// Hands the manager a finished download of the given archive.
+        /// </summary>
+        private class FinishedDownload : IRemoteUpdateService
+        {
+            private readonly string _archive;
+
+            public FinishedDownload(string archive) => _archive = archive;
+
+            public UpdateCheckResult CheckForUpdate(AppInformation appInformation, CultureInfo cultureInfo, bool debug) => null;
+
+            public void DownloadUpdate(AppInformation appInformation, CultureInfo cultureInfo, bool debug, Action<UpdateDownloadEventData> downloadCallback) =>
+                downloadCallback(new UpdateDownloadEventData { FileName = Path.GetFileName(_archive), FileDirectory = Path.GetDirectoryName(_archive), FileDestination = _archive, UpdateDownloadState = UpdateDownloadState.Finished });
+        }
+
+        [Fact]
+        public async Task ALockedArchiveStillEndsFinishedAndStays()
+        {
+            var archive = Path.Combine(TestEnvironment.NewFolder(), "setup.zip");
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "files", "update.zip"), archive);
+            UpdateDownloadEventData end = null;
+
+            using (File.Open(archive, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                await new EltaNoManager(new RecordingLog(), new FinishedDownload(archive)).RetrieveUpdateAsync(new AppInformation(), CultureInfo.InvariantCulture, false, data => end = data);
+            }
+
+            Assert.Equal(UpdateDownloadState.Finished, end?.UpdateDownloadState);
+            Assert.True(File.Exists(archive));
         }
 
         [Fact]

@@ -71,13 +71,13 @@ namespace EltaNo.Model
                 return;
             }
 
-            // ExtractToFile without overwrite throws IOException for an existing file, so
-            // leftovers from an earlier run must go before extracting.
-            CleanDownloadDirectory(itemData);
-
             var success = true;
             try
             {
+                // ExtractToFile without overwrite throws IOException for an existing file, so
+                // leftovers from an earlier run must go before extracting.
+                CleanDownloadDirectory(itemData);
+
                 using (var z = ZipFile.Open(itemData.FileDestination, ZipArchiveMode.Read))
                 { // Extract .zip archive
                     try
@@ -116,17 +116,20 @@ namespace EltaNo.Model
                     _logger.Error($"Invalid extraction of download: {itemData.FileName}");
 
                     CleanDownloadDirectory(itemData);
+                    success = false;
                 }
 
-                // The archive is kept when extraction threw, leaving it in place for another
-                // attempt.
+                // The archive is kept when extraction threw or left an entry out, leaving it in
+                // place for another attempt.
                 if (success)
                 {
                     File.Delete(itemData.FileDestination);
                 }
             }
-            catch (InvalidDataException e)
+            catch (Exception e)
             {
+                // A damaged, locked or unreadable archive or folder is logged and the archive
+                // kept, so the caller still gets the Finished event.
                 _logger.Error($"Could not unzip {itemData.FileDestination}");
                 _logger.Error(e);
             }

@@ -74,34 +74,41 @@ namespace EltaNo.Model.Remote
             string messagesValue = string.Empty;
             string dataValue = string.Empty;
 
-            // An empty or whitespace body yields empty messages and data rather than a parse
-            // error.
+            // An empty or whitespace body, or one that is not a JSON object (an error page),
+            // yields empty messages and data rather than a parse error.
             if (!string.IsNullOrWhiteSpace(restResponse.Content))
             {
-                // Convert JSON response to a dynamic object to allow element-access
-                dynamic json = JObject.Parse(restResponse.Content);
+                try
+                {
+                    // Convert JSON response to a dynamic object to allow element-access
+                    dynamic json = JObject.Parse(restResponse.Content);
 
-                // Parse response "meta" attribute to JSON
-                var meta = json.meta;
+                    // Parse response "meta" attribute to JSON
+                    var meta = json.meta;
 
-                // Parse response "data" attribute to JSON
-                var data = json.data;
+                    // Parse response "data" attribute to JSON
+                    var data = json.data;
 
-                // A missing "meta" or "data" attribute yields null, which serializes to the text
-                // "null" rather than empty.
-                messagesValue = JsonConvert.SerializeObject(meta);
-                dataValue = JsonConvert.SerializeObject(data);
+                    // A missing "meta" or "data" attribute yields null, which serializes to the
+                    // text "null" rather than empty.
+                    messagesValue = JsonConvert.SerializeObject(meta);
+                    dataValue = JsonConvert.SerializeObject(data);
 
-                // An empty JSON array serializes to "[]"; both empty forms are normalised to an
-                // empty string so callers test only for empty.
-                if (string.Equals(messagesValue, @"{[]}") || string.Equals(messagesValue, @"[]"))
-                { // No messages were send
-                    messagesValue = string.Empty;
+                    // An empty JSON array serializes to "[]"; both empty forms are normalised to an
+                    // empty string so callers test only for empty.
+                    if (string.Equals(messagesValue, @"{[]}") || string.Equals(messagesValue, @"[]"))
+                    { // No messages were send
+                        messagesValue = string.Empty;
+                    }
+
+                    if (string.Equals(dataValue, @"{[]}") || string.Equals(dataValue, @"[]"))
+                    { // No data was send
+                        dataValue = string.Empty;
+                    }
                 }
-
-                if (string.Equals(dataValue, @"{[]}") || string.Equals(dataValue, @"[]"))
-                { // No data was send
-                    dataValue = string.Empty;
+                catch (JsonReaderException)
+                {
+                    // Not a JSON object: messages and data stay empty, the status code is kept.
                 }
             }
 

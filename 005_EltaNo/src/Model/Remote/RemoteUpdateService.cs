@@ -375,6 +375,15 @@ namespace EltaNo.Model.Remote
             var remoteEndpointResponse = _remoteUpdateEndpoint.Request(remoteEndpointRequest);
 
             var uri = ParseResponseForUpdateUri(appId, remoteEndpointResponse);
+            if (uri == null)
+            {
+                _logger.Error("Received no update url. Aborting update...");
+                downloadCallback(new UpdateDownloadEventData
+                {
+                    UpdateDownloadState = UpdateDownloadState.Error
+                });
+                return;
+            }
 
             // The state file takes the file name from the URL. For example,
             // ".../files/app_2.5.exe" gives "app_2.5.exe" in the download directory. The installer
@@ -389,12 +398,14 @@ namespace EltaNo.Model.Remote
                 try
                 {
                     _logger.Info($"Preparing update. Version: {version.ToString(" 0.00", CultureInfo.InvariantCulture)}, Filename: {_downloadStateFileName}");
-                    if (!string.IsNullOrWhiteSpace(_downloadStateFileName))
+                    // Without a state file to resume from, an installer left by an earlier
+                    // download goes, so the new download does not continue it.
+                    if (!string.IsNullOrWhiteSpace(_downloadStateFileName) && !File.Exists(downloadStateFile))
                     {
-                        string toBeDeletedFile = Path.Combine(_downloadDirectory, _downloadStateFileName);
+                        string toBeDeletedFile = Path.Combine(_downloadDirectory, "setup" + Path.GetExtension(uri.LocalPath));
                         if (File.Exists(toBeDeletedFile))
                         {
-                            _logger.Info($"To be downloaded file \"{_downloadStateFileName}\" already exists. Deleting file now");
+                            _logger.Info($"To be downloaded file \"{Path.GetFileName(toBeDeletedFile)}\" already exists. Deleting file now");
                             File.Delete(toBeDeletedFile);
                         }
                     }
@@ -521,10 +532,19 @@ namespace EltaNo.Model.Remote
         /// </summary>
         private RemoteDataObject ParseDataToProductUpdates(RemoteEndpointResponse remoteEndpointResponse)
         {
-            var remoteDataContainer =
-                JsonConvert.DeserializeObject<RemoteDataObject>(remoteEndpointResponse.Data);
+            try
+            {
+                var remoteDataContainer =
+                    JsonConvert.DeserializeObject<RemoteDataObject>(remoteEndpointResponse.Data);
 
-            return remoteDataContainer;
+                return remoteDataContainer;
+            }
+            catch (JsonException ex)
+            {
+                // Malformed data gives no URL, like a response without updates.
+                _logger.Error("Could not read the update data.", ex);
+                return null;
+            }
         }
     }
 }
