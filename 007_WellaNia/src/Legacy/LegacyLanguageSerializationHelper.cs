@@ -10,8 +10,8 @@ using LordaNia.Model;
 namespace WellaNia.Legacy;
 
 /// <summary>
-/// Reads a .lang file that XamlReader cannot load (for example one naming types that no longer
-/// exist) straight from its XML.
+/// Reads a .lang file straight from its XML, old ones that XamlReader cannot load (for example
+/// one naming types that no longer exist) included; unlike XamlReader it creates no other objects.
 /// </summary>
 public static class LegacyLanguageSerializationHelper
 {

@@ -77,10 +77,15 @@ public static class CancellableSelectionBehavior
         {
             var bindingExpression = comboBox.GetBindingExpression(Selector.SelectedItemProperty);
 
-            // Without removed items this is the first selection, so nothing can be lost and
-            // nothing is pushed.
-            if (bindingExpression == null || e.RemovedItems.Count == 0)
+            if (bindingExpression == null)
                 return;
+            // Without removed items this is the first selection, so nothing can be lost: it is
+            // pushed without asking.
+            if (e.RemovedItems.Count == 0)
+            {
+                bindingExpression.UpdateSource();
+                return;
+            }
             var stringEditorLabel = Application.Current.FindResource("WellaNia.PossibleDataLoss") as string;
             var editorSelectionString =
                 Application.Current.FindResource("WellaNia.PossibleDataLossLanguageChange") as string;

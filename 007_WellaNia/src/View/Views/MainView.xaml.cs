@@ -34,13 +34,18 @@ public partial class MainView : UserControl, IComponentConnector, IStyleConnecto
     }
 
     /// <summary>
-    /// The key is AppName plus the row count, matching the Ctrl+N entry in MainWindow.
+    /// The key is AppName plus the row count, or the next free number after it, matching the
+    /// Ctrl+N entry in MainWindow.
     /// </summary>
     private void Hyperlink_OnClick(object sender, RoutedEventArgs e)
     {
-        if (DataContext is MainViewModel dataContext)
-            dataContext.Rows?.Add(new LanguageRow(dataContext.AppName + "." + dataContext.Rows.Count, string.Empty,
-                                                  string.Empty) { Project = dataContext.AppName });
+        if (DataContext is MainViewModel { Rows: not null } dataContext)
+        {
+            var index = dataContext.Rows.Count;
+            while (dataContext.Rows.Any(r => r.Key == dataContext.AppName + "." + index)) index++;
+            dataContext.Rows.Add(new LanguageRow(dataContext.AppName + "." + index, string.Empty,
+                                                 string.Empty) { Project = dataContext.AppName });
+        }
     }
 
     /// <summary>

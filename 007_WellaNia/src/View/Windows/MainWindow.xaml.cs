@@ -39,14 +39,18 @@ public partial class MainWindow : Window, IComponentConnector
     }
 
     /// <summary>
-    /// New keys are AppName plus the current row count, e.g. "App.12" with 12 rows; after a removal
-    /// this can repeat an existing key.
+    /// New keys are AppName plus the current row count, e.g. "App.12" with 12 rows, or the next
+    /// number that no row uses yet.
     /// </summary>
     private void CommandBinding_New_Entry(object sender, ExecutedRoutedEventArgs e)
     {
-        if (DataContext is MainViewModel dataContext)
-            dataContext.Rows?.Add(new LanguageRow(dataContext.AppName + "." + dataContext.Rows.Count,
+        if (DataContext is MainViewModel { Rows: not null } dataContext)
+        {
+            var index = dataContext.Rows.Count;
+            while (dataContext.Rows.Any(r => r.Key == dataContext.AppName + "." + index)) index++;
+            dataContext.Rows.Add(new LanguageRow(dataContext.AppName + "." + index,
                 string.Empty, string.Empty) { Project = dataContext.AppName });
+        }
     }
 
     public MainWindow()

@@ -28,8 +28,7 @@ public class CloseApplicationCommand : ICommand
 
     public void Execute(object? parameter)
     {
-        // Exit code 1 is returned even for an ordinary close.
-        Application.Current.Shutdown(1);
+        Application.Current.Shutdown();
     }
 
     /// <summary>
@@ -51,9 +50,9 @@ public class MinimizeApplicationCommand : ICommand
     public void Execute(object? parameter)
     {
         Application.Current.MainWindow.WindowState = WindowState.Minimized;
-        // Raised after minimizing so that bound controls disable themselves; restoring the window
-        // raises nothing.
-        CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        // Asked again after minimizing so that bound controls disable themselves; WPF also asks
+        // again when the restored window is activated.
+        CommandManager.InvalidateRequerySuggested();
     }
 
     public bool CanExecute(object? parameter)
@@ -61,7 +60,11 @@ public class MinimizeApplicationCommand : ICommand
         return Application.Current.MainWindow.WindowState != WindowState.Minimized;
     }
 
-    public event EventHandler? CanExecuteChanged;
+    public event EventHandler? CanExecuteChanged
+    {
+        add { CommandManager.RequerySuggested += value; }
+        remove { CommandManager.RequerySuggested -= value; }
+    }
 }
 
 public class ToggleApplicationSizeCommand : ICommand

@@ -81,6 +81,6 @@ public class LanguageRow : INotifyPropertyChanged, IEquatable<LanguageRow>
     /// </summary>
     public bool Equals(LanguageRow? other)
     {
-        return other.Key.Equals(Key) && (other.Project==null || other.Project.Equals(Project));
+        return other != null && other.Key.Equals(Key) && (other.Project==null || other.Project.Equals(Project));
     }
 }

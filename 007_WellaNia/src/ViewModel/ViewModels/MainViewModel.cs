@@ -308,16 +308,17 @@ namespace WellaNia.ViewModel.ViewModels
             var meta = new LanguageMeta();
             meta.LanguageName = culture.Name;
 
-            if (_languages[AppName].Select(p => p.LanguageMeta).Contains(meta))
+            var loadedMeta = _languages[AppName].Select(p => p.LanguageMeta).FirstOrDefault(p => p.LanguageName == meta.LanguageName);
+            if (loadedMeta != null)
             {
-                SetTargetLanguage(meta);
+                SetTargetLanguage(loadedMeta);
             }
             else
             {
                 var filename = Path.GetFileNameWithoutExtension(_targetLanguage.FilePath);
                 if (filename != null)
                 {
-                    meta.FilePath = Path.GetDirectoryName(_targetLanguage.FilePath) + $"{Path.DirectorySeparatorChar}{filename.Substring(0, filename.LastIndexOf('.'))}.{culture.TwoLetterISOLanguageName}.lang";
+                    meta.FilePath = Path.GetDirectoryName(_targetLanguage.FilePath) + $"{Path.DirectorySeparatorChar}{Path.GetFileNameWithoutExtension(filename)}.{culture.TwoLetterISOLanguageName}.lang";
                 }
                 meta.AssemblyName = _targetLanguage.AssemblyName;
 
@@ -347,7 +348,9 @@ namespace WellaNia.ViewModel.ViewModels
             {
                 if (value is NewLanguageMeta)
                 {
-                    _targetLanguage = _sourceLanguage;
+                    // The rows follow the target, so a cancelled dialog leaves no other
+                    // language's texts under the source file.
+                    SetTargetLanguage(_sourceLanguage);
                     OnPropertyChanged(nameof(SelectedTargetLanguage));
                     ShowChooseLanguageDialog();
                     IsModified = false;
@@ -551,7 +554,9 @@ namespace WellaNia.ViewModel.ViewModels
                         bool legacy = false;
                         try
                         {
-                            resourceDictionary = System.Windows.Markup.XamlReader.Load(new XamlXmlReader(file)) as ResourceDictionary;
+                            // Read as plain XML, which makes only LanguageMeta and string entries:
+                            // XAML from another party could create any object while it loads.
+                            resourceDictionary = LegacyLanguageSerializationHelper.ConvertOldLanguageFile(file);
                         }
                         catch (System.Windows.Markup.XamlParseException xamlParseNewVersionException)
                         {
@@ -927,6 +932,8 @@ namespace WellaNia.ViewModel.ViewModels
                         {
                             filesToStore.Clear();
                             MessageBox.ShowDialog(System.Windows.Application.Current.FindResource("WellaNia.ErrorWhileSaving") as string, null, MessageBoxButton.OK, AbMessageBoxImage.Error);
+                            // The edits are not saved, so they stay marked as modified.
+                            return;
                         }
 
                         if (filesToStore.Count > 0 && MessageBox.ShowDialog(System.Windows.Application.Current.FindResource("WellaNia.SaveToDesktop") as string,
