@@ -134,7 +134,7 @@ namespace LordaNia.Model
                     return meta;
                 }
             }
-            meta = list.Find((LanguageMeta p) => p.LanguageName.StartsWith(lang + "-"));
+            meta = list.Find((LanguageMeta p) => p.LanguageName.StartsWith(langParts[0] + "-"));
             if (meta != null) {
                 return meta;
             }
