@@ -2,7 +2,7 @@ using System.Globalization;
 
 namespace AlbeLix.ValidationRules
 {
-    public class IsNotTrueRule : ZenreRo
+    public class IsNotTrueRule : BaseValidationRule
     {
         /// <summary>
         /// Valid only when the value is true. Null or non-bool input throws on the cast.

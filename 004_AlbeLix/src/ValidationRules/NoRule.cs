@@ -5,7 +5,7 @@ namespace AlbeLix.ValidationRules
     /// <summary>
     /// Always passes; useful where a rule slot must be filled.
     /// </summary>
-    public class NoRule : ZenreRo
+    public class NoRule : BaseValidationRule
     {
         protected override bool IsValid(object value, CultureInfo cultureInfo = null)
         {

@@ -106,7 +106,7 @@ namespace DrabeRex.Model.Telemetry.Remote
             // is sent.
             restRequest.RequestFormat = DataFormat.Json;
             restRequest.AddParameter("access_token", _token, ParameterType.QueryString);
-            restRequest.AddHeader("x-abs-tortetro-version", NorraRo.VersionFormatted);
+            restRequest.AddHeader("x-abs-tortetro-version", LibraryInfo.VersionFormatted);
             restRequest.AddHeader("x-abs-tortetro-type", "dotnet");
             
             // Values take precedence over Payload. If both are set, only the form values are sent

@@ -51,7 +51,7 @@ namespace EltaNo.Model.Remote
 
             // The token is sent as the "access_token" query parameter on every request.
             restRequest.AddParameter("access_token", _token, ParameterType.QueryString);
-            restRequest.AddHeader(AbCoreXVersionHeader, NorraRo.VersionFormatted);
+            restRequest.AddHeader(AbCoreXVersionHeader, LibraryInfo.VersionFormatted);
             restRequest.AddHeader(AbCoreXTypeHeader, "dotnet");
             if (request.Values != null)
             {

@@ -5,7 +5,7 @@ namespace AlbeLix
     /// <summary>
     /// Library identity reported alongside app version details.
     /// </summary>
-    public static class NorraRo
+    public static class LibraryInfo
     {
         public const string Type = "dotnet";
 

@@ -7,7 +7,7 @@ namespace AlbeLix.ValidationRules
     /// Base for binding validation rules: subclasses supply only the test, and the error text comes
     /// from ErrorMessage set in XAML.
     /// </summary>
-    public abstract class ZenreRo : ValidationRule
+    public abstract class BaseValidationRule : ValidationRule
     {
         protected abstract bool IsValid(object value, CultureInfo cultureInfo = null);
 
