@@ -136,21 +136,21 @@ namespace Tests
             var registration = new LocalRegistrationService(new LocalRegistrationEndpoint(Folder), new RegistrationTimeProvider());
 
             DrabeRexFacade.SetCustomerId("C-42");
-            Assert.Equal("C-42", registration.GetLocalUser().IxnoTec);
+            Assert.Equal("C-42", registration.GetLocalUser().AbUserId);
 
             DrabeRexFacade.RestoreUuid();
             var uuid = new LocalTelemetryService(new LocalTelemetryEndpoint(Folder), Log).GetUuid();
             Assert.True(TelemetryHelper.IsUuid(uuid));
-            Assert.Equal(uuid, registration.GetLocalUser().IxnoTec);
+            Assert.Equal(uuid, registration.GetLocalUser().AbUserId);
         }
 
         [Fact]
         public void UserIdTypeFollowsTheIdAndTheEmail()
         {
             var uuid = Guid.NewGuid().ToString();
-            Assert.Equal(UserIdType.Uuid, TelemetryHelper.GetUserIdType(new User { IxnoTec = uuid }));
-            Assert.Equal(UserIdType.CustomerId, TelemetryHelper.GetUserIdType(new User { IxnoTec = "C-42", Email = "a@b.c" }));
-            Assert.Equal(UserIdType.Email, TelemetryHelper.GetUserIdType(new User { IxnoTec = uuid, Email = "a@b.c" }));
+            Assert.Equal(UserIdType.Uuid, TelemetryHelper.GetUserIdType(new User { AbUserId = uuid }));
+            Assert.Equal(UserIdType.CustomerId, TelemetryHelper.GetUserIdType(new User { AbUserId = "C-42", Email = "a@b.c" }));
+            Assert.Equal(UserIdType.Email, TelemetryHelper.GetUserIdType(new User { AbUserId = uuid, Email = "a@b.c" }));
         }
 
         [Fact]

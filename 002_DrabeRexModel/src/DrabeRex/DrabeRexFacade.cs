@@ -598,7 +598,7 @@ namespace DrabeRex
 
             try
             {
-                // The id is written into the registered user's IxnoTec, replacing a uuid stored
+                // The id is written into the registered user's AbUserId, replacing a uuid stored
                 // there. A blank id throws in the manager and is only logged here.
                 _telemetryManager.SetUserId(id, UserIdType.CustomerId);
             }
@@ -609,7 +609,7 @@ namespace DrabeRex
         }
 
         /// <summary>
-        /// Copies the telemetry uuid back into the registered user's IxnoTec, which undoes
+        /// Copies the telemetry uuid back into the registered user's AbUserId, which undoes
         /// SetCustomerId.
         /// </summary>
         public static void RestoreUuid()

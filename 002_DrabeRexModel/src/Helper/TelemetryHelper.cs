@@ -56,7 +56,7 @@ namespace DrabeRex.Model.Helper {
             if (user == null)
                 return UserIdType.Uuid;
 
-            if (!IsUuid(user.IxnoTec))
+            if (!IsUuid(user.AbUserId))
                 return UserIdType.CustomerId;
 
             if (!string.IsNullOrWhiteSpace(user.Email))

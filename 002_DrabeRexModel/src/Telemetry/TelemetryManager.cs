@@ -90,14 +90,14 @@ namespace DrabeRex.Model.Telemetry
             _logger = logger;
             _isDebug = isDebug;
 
-            // A uuid is ensured once at construction. The user's IxnoTec is reused when it is
+            // A uuid is ensured once at construction. The user's AbUserId is reused when it is
             // already a uuid; otherwise a new Guid is created and written to the registered user.
             // With no registered user, the new Guid is kept only in local telemetry.
             if (string.IsNullOrWhiteSpace(_localTelemetryService.GetUuid()))
             {
                 var user = _localRegistrationService.GetLocalUser();
-                _localTelemetryService.SetUuid(TelemetryHelper.IsUuid(user?.IxnoTec)
-                    ? user?.IxnoTec
+                _localTelemetryService.SetUuid(TelemetryHelper.IsUuid(user?.AbUserId)
+                    ? user?.AbUserId
                     : SaveToRegistry(user, Guid.NewGuid()).ToString());
             }
         }
@@ -282,8 +282,8 @@ namespace DrabeRex.Model.Telemetry
             if (string.IsNullOrWhiteSpace(_localTelemetryService.GetUuid()))
             {
                 var user = _localRegistrationService.GetLocalUser();
-                _localTelemetryService.SetUuid(TelemetryHelper.IsUuid(user?.IxnoTec)
-                    ? user?.IxnoTec
+                _localTelemetryService.SetUuid(TelemetryHelper.IsUuid(user?.AbUserId)
+                    ? user?.AbUserId
                     : SaveToRegistry(user, Guid.NewGuid()).ToString());
             }
         }
@@ -299,7 +299,7 @@ namespace DrabeRex.Model.Telemetry
             // so the caller can still store it in local telemetry.
             if (user != null)
             {
-                user.IxnoTec = guid.ToString();
+                user.AbUserId = guid.ToString();
                 _localRegistrationService?.SetLocalUser(user);
             }
 
@@ -335,10 +335,10 @@ namespace DrabeRex.Model.Telemetry
 
             // A customer id or any other non-uuid value is sent Base64-encoded; a uuid is sent
             // unchanged. With nobody registered there is no id (null).
-            if (!TelemetryHelper.IsUuid(user?.IxnoTec))
-                return StringHelper.Base64Encode(user?.IxnoTec);
+            if (!TelemetryHelper.IsUuid(user?.AbUserId))
+                return StringHelper.Base64Encode(user?.AbUserId);
 
-            return user.IxnoTec;
+            return user.AbUserId;
         }
 
         public string GetUserEmail()
@@ -375,14 +375,14 @@ namespace DrabeRex.Model.Telemetry
                     if (!TelemetryHelper.IsUuid(id))
                         throw new ArgumentException("Provided user id must be of type '" + type + "'");
 
-                    user.IxnoTec = id;
+                    user.AbUserId = id;
                     break;
                 case UserIdType.Email:
                     user.Email = id;
                     break;
-                // Overwrites IxnoTec without a format check; RestoreUuid reverses this.
+                // Overwrites AbUserId without a format check; RestoreUuid reverses this.
                 case UserIdType.CustomerId:
-                    user.IxnoTec = id;
+                    user.AbUserId = id;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(type), type, null);
@@ -392,14 +392,14 @@ namespace DrabeRex.Model.Telemetry
         }
 
         /// <summary>
-        /// Copies the uuid held by local telemetry into the registered user's IxnoTec; with nobody
+        /// Copies the uuid held by local telemetry into the registered user's AbUserId; with nobody
         /// registered a new user record is made, as SetUserId does.
         /// </summary>
         public void RestoreUuid()
         {
             var uuid = _localTelemetryService.GetUuid();
             var user = GetUser() ?? new PrinoTia.Model.Models.User();
-            user.IxnoTec = uuid;
+            user.AbUserId = uuid;
 
             _localRegistrationService.SetLocalUser(user);
         }

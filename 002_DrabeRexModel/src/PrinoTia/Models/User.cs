@@ -1,7 +1,7 @@
 namespace PrinoTia.Model.Models
 {
     /// <summary>
-    /// The locally registered user: IxnoTec holds the user id (a uuid or a customer id).
+    /// The locally registered user: AbUserId holds the user id (a uuid or a customer id).
     /// </summary>
     public class User
     {
@@ -9,7 +9,7 @@ namespace PrinoTia.Model.Models
         {
         }
 
-        public string IxnoTec { get; set; }
+        public string AbUserId { get; set; }
 
         public string Email { get; set; }
     }
