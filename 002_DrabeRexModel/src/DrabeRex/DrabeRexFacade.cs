@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -120,7 +119,6 @@ namespace DrabeRex
         {
             get
             {
-                var trace = new StackFrame(1);
                 return _lockObject;
             }
         }

@@ -432,9 +432,8 @@ namespace DrabeRex.Model.Telemetry
         {
             // Only event data points get field checks: category and action must not be blank. Any
             // other type is logged with errorMessage.
-            if (pointBase as TelemetryEventDataPoint != null)
+            if (pointBase is TelemetryEventDataPoint telemetryEventDataPoint)
             {
-                var telemetryEventDataPoint = pointBase as TelemetryEventDataPoint;
                 Guard.ThrowIfNullOrWhitespace(telemetryEventDataPoint.EventCategory, nameof(telemetryEventDataPoint.EventCategory));
                 Guard.ThrowIfNullOrWhitespace(telemetryEventDataPoint.EventAction, nameof(telemetryEventDataPoint.EventAction));
                 Guard.ThrowIfNullorLess(telemetryEventDataPoint.AppId, nameof(telemetryEventDataPoint.AppId));

@@ -72,9 +72,7 @@ namespace DrabeRex.Model.Telemetry.Model {
             // A missing date stays null rather than defaulting to now; otherwise it is stored as
             // local time with its offset, for example "2020-03-01T14:05:00+01:00".
             if (eventDate.HasValue) {
-                var isoDate = TelemetryHelper.ConvertDateTimeToIso8601String(eventDate);
-
-                EventDate = isoDate;
+                EventDate = TelemetryHelper.ConvertDateTimeToIso8601String(eventDate);
             }
 
             AppVersion = appVersion;

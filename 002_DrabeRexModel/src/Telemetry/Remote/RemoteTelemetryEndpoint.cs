@@ -107,7 +107,7 @@ namespace DrabeRex.Model.Telemetry.Remote
             restRequest.RequestFormat = DataFormat.Json;
             restRequest.AddParameter("access_token", _token, ParameterType.QueryString);
             restRequest.AddHeader("x-abs-tortetro-version", LibraryInfo.VersionFormatted);
-            restRequest.AddHeader("x-abs-tortetro-type", "dotnet");
+            restRequest.AddHeader("x-abs-tortetro-type", LibraryInfo.Type);
             
             // Values take precedence over Payload. If both are set, only the form values are sent
             // and hashed.

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
@@ -114,13 +115,13 @@ namespace DrabeRex.Model.Telemetry.Remote
         
         private TelemetrySendResponse ParseTelemetryStatus(RemoteEndpointResponse response)
         {
-            var retryAfter = new TelemetrySendResponse(TelemetrySendStatus.InvalidAccess);
+            DateTime? retryAfterDateTime = null;
             // The retry time is read whenever the header is present, whatever the status code.
             if (TelemetryHelper.RetryAfterHeaderExists(response.Headers))
             {
                 // The cast needs the concrete RemoteTelemetryEndpoint. Any other implementation
                 // throws InvalidCastException here, but only when the header exists.
-                retryAfter.RetryAfterDateTime = TelemetryHelper.GetRetryAfterHeaderValue(response.Headers, ((RemoteTelemetryEndpoint)_remoteTelemetryEndpoint).Delay, _logger);
+                retryAfterDateTime = TelemetryHelper.GetRetryAfterHeaderValue(response.Headers, ((RemoteTelemetryEndpoint)_remoteTelemetryEndpoint).Delay, _logger);
             }
 
             TelemetrySendStatus status;
@@ -166,7 +167,7 @@ namespace DrabeRex.Model.Telemetry.Remote
                     status = TelemetrySendStatus.GeneralServerError;
                     break;
             }
-            return new TelemetrySendResponse(status, retryAfter.RetryAfterDateTime);
+            return new TelemetrySendResponse(status, retryAfterDateTime);
         }
 
         public TelemetrySendResponse SendLocalTelemetryData(List<LocalTelemetryEventData> localTelemetryEventData, string uuid)
