@@ -52,7 +52,7 @@ namespace EltaNo.Model.Remote
             // The token is sent as the "access_token" query parameter on every request.
             restRequest.AddParameter("access_token", _token, ParameterType.QueryString);
             restRequest.AddHeader(AbCoreXVersionHeader, LibraryInfo.VersionFormatted);
-            restRequest.AddHeader(AbCoreXTypeHeader, "dotnet");
+            restRequest.AddHeader(AbCoreXTypeHeader, LibraryInfo.Type);
             if (request.Values != null)
             {
                 foreach (KeyValuePair<string, string> value in request.Values)
@@ -64,9 +64,7 @@ namespace EltaNo.Model.Remote
             var response = client.Execute(restRequest);
 
             // Transform response from RestSharp component into custom structure
-            var output = PrepareResponse(response);
-
-            return output;
+            return PrepareResponse(response);
         }
 
         private static RemoteEndpointResponse PrepareResponse(IRestResponse restResponse)

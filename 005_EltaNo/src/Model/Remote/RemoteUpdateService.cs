@@ -86,9 +86,7 @@ namespace EltaNo.Model.Remote
 
             var remoteEndpointResponse = _remoteUpdateEndpoint.Request(remoteEndpointRequest);
 
-            var updateCheckResult = ParseResponseForUpdate(appId, remoteEndpointResponse);
-
-            return updateCheckResult;
+            return ParseResponseForUpdate(appId, remoteEndpointResponse);
         }
 
         private dynamic ParseDataToDynamic(int appId, RemoteEndpointResponse remoteEndpointResponse)
@@ -534,10 +532,7 @@ namespace EltaNo.Model.Remote
         {
             try
             {
-                var remoteDataContainer =
-                    JsonConvert.DeserializeObject<RemoteDataObject>(remoteEndpointResponse.Data);
-
-                return remoteDataContainer;
+                return JsonConvert.DeserializeObject<RemoteDataObject>(remoteEndpointResponse.Data);
             }
             catch (JsonException ex)
             {
