@@ -1,3 +1,12 @@
+using System;
+using System.Threading.Tasks;
+using AlbeLix.Models;
+using CytaLin.Commons.Interfaces;
+using LordaNia;
+using SollaVan.Model.Analytics;
+using SollaVan.Model.Analytics.Interfaces;
+using SollaVan.Model.Analytics.Remote;
+
 namespace SollaVan
 {
     /// <summary>
@@ -7,10 +16,10 @@ namespace SollaVan
     public static class SollaVanFacade
     {
         private static string _userId;
-        private static CytaLin.Commons.Interfaces.ICytaLin _logger;
+        private static ICytaLin _logger;
         private static string _userEmail;
-        private static LordaNia.Language _language;
-        private static AlbeLix.Models.AppInformation _appInformation;
+        private static Language _language;
+        private static AppInformation _appInformation;
         /// <summary>
         /// Every access hands out the same LockObject, so all callers share one lock.
         /// </summary>
@@ -18,7 +27,6 @@ namespace SollaVan
         {
             get
             {
-                new System.Diagnostics.StackFrame(1);
                 return LockObject;
             }
         }
@@ -39,10 +47,10 @@ namespace SollaVan
         /// </summary>
         public static string AnalyticsHost = "https://api.analytics.example";
 
-        private static SollaVan.Model.Analytics.Interfaces.IAnalyticsManager _analyticsManager;
+        private static IAnalyticsManager _analyticsManager;
 
-        public static void Compose(AlbeLix.Models.AppInformation appInformation, string userEmail, string userId,
-                                   LordaNia.Language language, CytaLin.Commons.Interfaces.ICytaLin logger)
+        public static void Compose(AppInformation appInformation, string userEmail, string userId,
+                                   Language language, ICytaLin logger)
 
         {
             lock (Obj)
@@ -55,20 +63,20 @@ namespace SollaVan
 
                 if (logger == null)
                 {
-                    throw new System.ArgumentNullException(nameof(logger));
+                    throw new ArgumentNullException(nameof(logger));
                 }
                 _logger = logger;
 
                 if (language == null)
                 {
-                    throw new System.ArgumentNullException(nameof(language));
+                    throw new ArgumentNullException(nameof(language));
                 }
 
                 _language = language;
 
                 if (appInformation == null)
                 {
-                    throw new System.ArgumentNullException(nameof(appInformation));
+                    throw new ArgumentNullException(nameof(appInformation));
                 }
 
                 _appInformation = appInformation;
@@ -77,14 +85,14 @@ namespace SollaVan
                 // ArgumentNullException.
                 if (string.IsNullOrEmpty(userEmail))
                 {
-                    throw new System.ArgumentNullException(nameof(userEmail));
+                    throw new ArgumentNullException(nameof(userEmail));
                 }
 
                 _userEmail = userEmail;
                 // userId is stored without validation and may be null.
                 _userId = userId;
 
-                _analyticsManager = new SollaVan.Model.Analytics.AnalyticsManager(new SollaVan.Model.Analytics.Remote.RemoteAnalyticsService());
+                _analyticsManager = new AnalyticsManager(new RemoteAnalyticsService());
 
                 IsComposed = true;
             }
@@ -99,21 +107,21 @@ namespace SollaVan
             _analyticsManager.Identify(userEmail);
         }
 
-        public static System.String AnalyticsFormatter(System.String message)
+        public static string AnalyticsFormatter(string message)
         {
             return string.Format("Analytics: {0}", message);
         }
 
-        public static async System.Threading.Tasks.Task TrackPromoTag()
+        public static async Task TrackPromoTag()
         {
             if (!IsComposed)
             {
-                throw new System.ApplicationException("You have to call Compose before you use TrackPromoTag");
+                throw new ApplicationException("You have to call Compose before you use TrackPromoTag");
             }
 
             // The culture is passed as null when no language is selected; the tracker then omits
             // the lang parameter.
-            await SollaVan.Model.Analytics.Remote.ImprovisatedPromoTagTracker.TrackPromoTag(_userEmail,
+            await ImprovisatedPromoTagTracker.TrackPromoTag(_userEmail,
                _appInformation,
                _language?.SelectedLanguage?.CultureInfo);
         }

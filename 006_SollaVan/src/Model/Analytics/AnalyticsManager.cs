@@ -1,14 +1,17 @@
+using SollaVan.Model.Analytics.Interfaces;
+using SollaVan.Model.Analytics.Remote.Interfaces;
+
 namespace SollaVan.Model.Analytics
 {
     /// <summary>
     /// Forwards identification to the remote service given at construction.
     /// </summary>
-    public class AnalyticsManager : SollaVan.Model.Analytics.Interfaces.IAnalyticsManager
+    public class AnalyticsManager : IAnalyticsManager
 
     {
-        private SollaVan.Model.Analytics.Remote.Interfaces.IRemoteAnalyticsService _remoteAnalyticsService;
+        private IRemoteAnalyticsService _remoteAnalyticsService;
 
-        public AnalyticsManager(SollaVan.Model.Analytics.Remote.Interfaces.IRemoteAnalyticsService remoteAnalyticsService)
+        public AnalyticsManager(IRemoteAnalyticsService remoteAnalyticsService)
         {
             _remoteAnalyticsService = remoteAnalyticsService;
         }
