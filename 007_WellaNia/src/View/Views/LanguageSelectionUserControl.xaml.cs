@@ -1,13 +1,12 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Markup;
 using LordaNia.Model;
 
 #nullable enable
 
 namespace WellaNia.View.Views;
 
-public partial class LanguageSelectionUserControl : UserControl, IComponentConnector
+public partial class LanguageSelectionUserControl : UserControl
 {
     /// <summary>
     /// Hosts the ComboBox where the new language is chosen.

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Markup;
 using AlbeLix.Commands;
 using WellaNia.ViewModel.ViewModels;
 
@@ -11,7 +10,7 @@ using WellaNia.ViewModel.ViewModels;
 
 namespace WellaNia.View.Views;
 
-public partial class MainView : UserControl, IComponentConnector, IStyleConnector
+public partial class MainView : UserControl
 {
     #region IEvents
 

@@ -1,11 +1,10 @@
 using System.Windows.Controls;
-using System.Windows.Markup;
 
 #nullable enable
 
 namespace WellaNia.View.Views;
 
-public partial class SpecialView : UserControl,IComponentConnector
+public partial class SpecialView : UserControl
 {
     /// <summary>
     /// Creates its own SpecialViewModel in XAML, independent of the window's DataContext.

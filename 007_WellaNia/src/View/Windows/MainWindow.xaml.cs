@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Markup;
 using PritaNix.Controls.Dialogs.AbMessageBox;
 using PritaNix.Controls.Dialogs.AbMessageBox.View;
 using LordaNia.Model;
@@ -16,7 +15,7 @@ using WellaNia.ViewModel.ViewModels;
 
 namespace WellaNia.View.Windows;
 
-public partial class MainWindow : Window, IComponentConnector
+public partial class MainWindow : Window
 {
     public static RoutedCommand MyCommand { get; set; } = new RoutedCommand();
     public static RoutedCommand NewEntry { get; set; } = new RoutedCommand();
