@@ -17,7 +17,7 @@ namespace WellaNia.View.Windows;
 
 public partial class MainWindow : Window
 {
-    public static RoutedCommand MyCommand { get; set; } = new RoutedCommand();
+    public static RoutedCommand DeveloperMode { get; set; } = new RoutedCommand();
     public static RoutedCommand NewEntry { get; set; } = new RoutedCommand();
 
     /// <summary>
@@ -29,7 +29,7 @@ public partial class MainWindow : Window
     /// Ctrl+D runs this: it turns on developer mode and only then registers Ctrl+N for NewEntry, so
     /// adding entries by keyboard needs developer mode first.
     /// </summary>
-    private void CommandBinding_Executed(object sender, ExecutedRoutedEventArgs e)
+    private void CommandBinding_Developer_Mode(object sender, ExecutedRoutedEventArgs e)
     {
         if (DataContext is MainViewModel dataContext)
             dataContext.DeveloperMode = true;
@@ -122,12 +122,12 @@ public partial class MainWindow : Window
             {
                 // A path that does not exist still opens an empty editor after the error message;
                 // the message is skipped if its resource is missing.
-                var title2 = Application.Current.TryFindResource("WellaNia.WrongParameter") as string;
+                var errorTitle = Application.Current.TryFindResource("WellaNia.WrongParameter") as string;
                 var messageBoxMessage =
                     Application.Current.TryFindResource("WellaNia.ParameterError") as string;
                 if (!string.IsNullOrEmpty(messageBoxMessage))
                     AbMessageBox.ShowDialog(string.Format(messageBoxMessage, parameters[1]),
-                        title2);
+                        errorTitle);
                 mainViewModel = new MainViewModel(prefix);
             }
         }
@@ -142,6 +142,6 @@ public partial class MainWindow : Window
         DataContext = mainViewModel;
         // Ctrl+D is registered once per load on a static command, so a second load would add the
         // gesture again.
-        MyCommand.InputGestures.Add(new KeyGesture(Key.D, ModifierKeys.Control));
+        DeveloperMode.InputGestures.Add(new KeyGesture(Key.D, ModifierKeys.Control));
     }
 }

@@ -15,7 +15,7 @@ public static class Commands
 {
     public static readonly CloseApplicationCommand CloseApplication = new();
     public static readonly ShowApplicationCommand ShowApplication = new();
-    public static readonly MinimizeApplicationCommand MinimzeApplication = new();
+    public static readonly MinimizeApplicationCommand MinimizeApplication = new();
     public static readonly ToggleApplicationSizeCommand ToggleApplication = new();
 }
 

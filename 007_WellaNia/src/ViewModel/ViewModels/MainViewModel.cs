@@ -852,8 +852,7 @@ namespace WellaNia.ViewModel.ViewModels
                 if (ChangesExist(langDict, value))
                 {
                     selectedMainLanguageMeta.Translator = Translator;
-                    var t = SelectedTargetLanguage;
-                    t.Version++;
+                    SelectedTargetLanguage.Version++;
                     Version = SelectedTargetLanguage.Version;
                     selectedMainLanguageMeta.DateOfTranslation = DateTime.Now;
                     filesToStore.Add(LanguageFileWriter.Save(selectedMainLanguageMeta, value));
@@ -1054,7 +1053,7 @@ namespace WellaNia.ViewModel.ViewModels
         private RelayCommand _saveCommand;
         private RelayCommand _showLanguageSelectionDialog;
         private bool _showSpecialPage;
-        private RelayCommand _showSpacialPageCommand;
+        private RelayCommand _showSpecialPageCommand;
         private RelayCommand _sortCommand;
 
         protected virtual void OnPropertyChanged(string propertyName)
@@ -1134,14 +1133,14 @@ namespace WellaNia.ViewModel.ViewModels
         {
             get
             {
-                if (_showSpacialPageCommand == null)
+                if (_showSpecialPageCommand == null)
                 {
-                    _showSpacialPageCommand = new RelayCommand(o =>
+                    _showSpecialPageCommand = new RelayCommand(o =>
                     {
                         ShowSpecialPage = !ShowSpecialPage;
                     });
                 }
-                return _showSpacialPageCommand;
+                return _showSpecialPageCommand;
             }
         }
 
