@@ -115,9 +115,8 @@ namespace LordaNia.Model
                         foreach (var key in this.ResourceDictionary.Keys)
                         {
                             // Overwrite only own localizedInformation resources
-                            if (key is string && !string.IsNullOrEmpty(key as string))
+                            if (key is string keyString && !string.IsNullOrEmpty(keyString))
                             {
-                                var keyString = key as string;
                                 if (!keyString.Equals(localizedMetaKey, StringComparison.OrdinalIgnoreCase))
                                 {
                                     if (mainAppLocalizedInformation.Contains(keyString))
@@ -264,9 +263,8 @@ namespace LordaNia.Model
                     {
                         var metaKey = InternalLanguageHelper.GetMetaKey(appDictionary);
 
-                        if (!string.IsNullOrWhiteSpace(metaKey) && appDictionary[metaKey] is LanguageMeta)
+                        if (!string.IsNullOrWhiteSpace(metaKey) && appDictionary[metaKey] is LanguageMeta meta)
                         {
-                            var meta = appDictionary[metaKey] as LanguageMeta;
                             assemblyLanguageFileDictionary.Add(meta.LanguageName, appDictionary);
                         }
                     }
@@ -305,9 +303,9 @@ namespace LordaNia.Model
                     // Non-stream entries are skipped; a root element that is not a
                     // ResourceDictionary is dropped, while malformed XAML throws from
                     // XamlReader.Load.
-                    if (entry.Value is Stream)
+                    if (entry.Value is Stream stream)
                     {
-                        var xaml = XamlReader.Load((Stream)entry.Value) as ResourceDictionary;
+                        var xaml = XamlReader.Load(stream) as ResourceDictionary;
                         if (xaml != null)
                         {
                             resDictionaries.Add(xaml);
