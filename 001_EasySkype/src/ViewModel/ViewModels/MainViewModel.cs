@@ -360,7 +360,7 @@ namespace EasySkype.ViewModel.ViewModels
         private void SaveContacts()
         {
             // Only the underlying Contact models are written, not the view models.
-            var contacts = Contacts.ToList().Select(x => x.Contact).ToList();
+            var contacts = Contacts.Select(x => x.Contact).ToList();
 
             if (contacts == null || contacts.Count == 0)
             {
