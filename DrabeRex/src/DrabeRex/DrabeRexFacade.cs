@@ -159,7 +159,7 @@ namespace DrabeRex
 
                     Guard.ThrowIfNull(appInformation, nameof(appInformation));
                     Guard.ThrowIfNull(cultureInfo, nameof(cultureInfo));
-                    Guard.ThrowIfLessThanNull(flowIdThreshold, nameof(flowIdThreshold));
+                    Guard.ThrowIfNegative(flowIdThreshold, nameof(flowIdThreshold));
                     Guard.ThrowIfNull(logger, nameof(logger));
 
                     _logger = logger;

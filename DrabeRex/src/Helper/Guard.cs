@@ -22,7 +22,7 @@ namespace DrabeRex.Model.Helper {
         /// <summary>
         /// Rejects zero and negative values.
         /// </summary>
-        public static void ThrowIfNullorLess(int objectToCheck, string parameterName) {
+        public static void ThrowIfZeroOrLess(int objectToCheck, string parameterName) {
             if (objectToCheck <= 0) {
                 throw new ArgumentNullException(parameterName);
             }
@@ -31,7 +31,7 @@ namespace DrabeRex.Model.Helper {
         /// <summary>
         /// Rejects only negative values; zero passes.
         /// </summary>
-        public static void ThrowIfLessThanNull(int objectToCheck, string parameterName) {
+        public static void ThrowIfNegative(int objectToCheck, string parameterName) {
             if (objectToCheck < 0) {
                 throw new ArgumentNullException(parameterName);
             }

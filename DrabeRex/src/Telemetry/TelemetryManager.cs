@@ -78,7 +78,7 @@ namespace DrabeRex.Model.Telemetry
             Guard.ThrowIfNull(localTelemetryService, nameof(localTelemetryService));
             Guard.ThrowIfNull(remoteTelemetryService, nameof(remoteTelemetryService));
             Guard.ThrowIfNull(localRegistrationService, nameof(localRegistrationService));
-            Guard.ThrowIfLessThanNull(flowIdThreshold, nameof(flowIdThreshold));
+            Guard.ThrowIfNegative(flowIdThreshold, nameof(flowIdThreshold));
 
             _localTelemetryService = localTelemetryService;
             _remoteTelemetryService = remoteTelemetryService;
@@ -436,7 +436,7 @@ namespace DrabeRex.Model.Telemetry
             {
                 Guard.ThrowIfNullOrWhitespace(telemetryEventDataPoint.EventCategory, nameof(telemetryEventDataPoint.EventCategory));
                 Guard.ThrowIfNullOrWhitespace(telemetryEventDataPoint.EventAction, nameof(telemetryEventDataPoint.EventAction));
-                Guard.ThrowIfNullorLess(telemetryEventDataPoint.AppId, nameof(telemetryEventDataPoint.AppId));
+                Guard.ThrowIfZeroOrLess(telemetryEventDataPoint.AppId, nameof(telemetryEventDataPoint.AppId));
             }
             else
             {

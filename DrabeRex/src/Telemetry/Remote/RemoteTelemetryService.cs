@@ -42,7 +42,7 @@ namespace DrabeRex.Model.Telemetry.Remote
                 {
                     Guard.ThrowIfNullOrWhitespace(point.EventCategory, nameof(point.EventCategory));
                     Guard.ThrowIfNullOrWhitespace(point.EventAction, nameof(point.EventAction));
-                    Guard.ThrowIfNullorLess(point.AppId, nameof(point.AppId));
+                    Guard.ThrowIfZeroOrLess(point.AppId, nameof(point.AppId));
 
                     var parameters = BuildEventParameters(point, uuid);
                     var request = new RemoteEndpointRequest(_routeTelemetry, parameters);
@@ -66,7 +66,7 @@ namespace DrabeRex.Model.Telemetry.Remote
                 {
                     Guard.ThrowIfNullOrWhitespace(point.EventCategory, nameof(point.EventCategory));
                     Guard.ThrowIfNullOrWhitespace(point.EventAction, nameof(point.EventAction));
-                    Guard.ThrowIfNullorLess(point.AppId, nameof(point.AppId));
+                    Guard.ThrowIfZeroOrLess(point.AppId, nameof(point.AppId));
 
                     var parameters = BuildEventParameters(point, uuid);
                     var request = new RemoteEndpointRequest(_routeTelemetry, parameters);
